@@ -1,0 +1,12 @@
+using TorroTro.DownloadUpdates;
+
+namespace TorroTro
+{
+    class DownloadWrapperFactory : IDownloadWrapperFactory
+    {
+        public IDownloadWrapper CreateDownloadWrapper()
+        {
+            return new BitsDownloadWrapper();
+        }
+    }
+}
