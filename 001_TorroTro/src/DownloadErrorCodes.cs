@@ -13,6 +13,8 @@ namespace TorroTro
         DownloadLocalFileError,
         DownloadRemoteFileError,
         InvalidHashcodeError,
-        MeteredConnectionError
+        MeteredConnectionError,
+        DownloadServerSSLCertificateInvalid,
+        DownloadConnectionErrorLikelyFromOfflineOrPortBlocking
     }
 }
