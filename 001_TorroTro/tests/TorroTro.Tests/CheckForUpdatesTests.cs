@@ -31,7 +31,7 @@ namespace TorroTro.Tests
 
         private static Task<UpdateResponse> Check(IServerEnvironment server, bool majorVersionUpdates = false)
         {
-            return new Updater().CheckForUpdatesAsync(new ProductInfo("Snagit", Installed, server, majorVersionUpdates));
+            return new Updater().CheckForUpdatesAsync(new ProductInfo("SampleApp", Installed, server, majorVersionUpdates));
         }
 
         [Fact]
@@ -42,7 +42,7 @@ namespace TorroTro.Tests
                 var response = await Check(server.Environment);
 
                 var request = XDocument.Parse(server.Request);
-                Assert.Equal("Snagit", request.Descendants(Updater + "product").Single().Value);
+                Assert.Equal("SampleApp", request.Descendants(Updater + "product").Single().Value);
                 Assert.Equal("2024.1.3", request.Descendants(Updater + "currentVersion").Single().Value);
                 Assert.Equal("4.8.9032", request.Descendants(Updater + "dotNet").Single().Value);
                 Assert.Equal(new Version(2024, 2, 0), response.NextVersion);
@@ -59,7 +59,7 @@ namespace TorroTro.Tests
                 var response = await Check(server.Environment, true);
 
                 var request = JObject.Parse(server.Request);
-                Assert.Equal("Snagit", (string)request["ProductName"]);
+                Assert.Equal("SampleApp", (string)request["ProductName"]);
                 Assert.Equal("2024.1.3.77", (string)request["ProductVersion"]);
                 Assert.Equal("4.8.9032", (string)request["DotNetVersion"]);
                 Assert.Equal(new Version(2025, 0, 0), response.NextVersion);
@@ -79,7 +79,7 @@ namespace TorroTro.Tests
             Assert.Equal(new Version(2024, 2, 0), response.NextVersion);
             Assert.Equal(new Uri("https://127.0.0.1/setup.exe"), response.DownloadLink);
             Assert.Equal("AB12", response.FileHashCode);
-            Assert.Equal("Snagit", response.Product);
+            Assert.Equal("SampleApp", response.Product);
             Assert.Equal(Installed, response.CurrentVersion);
         }
 
@@ -142,9 +142,9 @@ namespace TorroTro.Tests
         {
             var soapReply = Envelope((nextVersion == null ? "" : $"<NextVersion>{nextVersion}</NextVersion><DownloadLink>{link}</DownloadLink>"));
             var soap = await new SoapResponseParser().ParseUpdateResponseMessage(
-                new HttpResponseMessage { Content = new StringContent(soapReply) }, "Snagit", Installed);
+                new HttpResponseMessage { Content = new StringContent(soapReply) }, "SampleApp", Installed);
             var rest = new ObsaDex.Api.UpdaterApi.UpdateResponse { NextVersion = nextVersion, DownloadLink = link }
-                .ConvertToTorroTroUpdateResponse(new ProductInfo("Snagit", Installed));
+                .ConvertToTorroTroUpdateResponse(new ProductInfo("SampleApp", Installed));
 
             foreach (var response in new[] { soap, rest })
             {

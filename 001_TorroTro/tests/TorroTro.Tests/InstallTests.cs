@@ -12,7 +12,7 @@ namespace TorroTro.Tests
         /// </summary>
         private static string Installer()
         {
-            var installer = Path.Combine(Host.NewFolder(), "Snagit2Update.exe");
+            var installer = Path.Combine(Host.NewFolder(), "SampleApp2Update.exe");
             System.IO.File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SampleInstaller.exe"), installer);
             return installer;
         }

@@ -15,8 +15,8 @@ namespace ExtraSteps.Tests
     {
         private const string Build24_3_9 = "{EFCC3C5C-C4D4-4BE4-B4A4-A1BDD498B657}";
         private const string Build24_0_0 = "{8E19A56C-95D4-416B-A80A-A5F9A7DA46CD}";
-        private const string InstallDir = @"InstallDir=C:\Program Files\Snagit";
-        private const string Editor = @"C:\Program Files\Snagit\SnagitEditor.exe";
+        private const string InstallDir = @"InstallDir=C:\Program Files\App";
+        private const string Editor = @"C:\Program Files\App\SnagitEditor.exe";
 
         private readonly string _registry = NewFolder();
 
