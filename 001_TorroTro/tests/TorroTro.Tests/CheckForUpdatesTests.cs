@@ -140,7 +140,7 @@ namespace TorroTro.Tests
         [InlineData("two", "setup.exe")]
         public async Task AMissingOrMalformedVersionOrLinkGivesNullAndIsUpToDate(string nextVersion, string link)
         {
-            var soapReply = Envelope((nextVersion == null ? "" : $"<NextVersion>{nextVersion}</NextVersion><DownloadLink>{link}</DownloadLink>"));
+            var soapReply = Envelope(nextVersion == null ? "" : $"<NextVersion>{nextVersion}</NextVersion><DownloadLink>{link}</DownloadLink>");
             var soap = await new SoapResponseParser().ParseUpdateResponseMessage(
                 new HttpResponseMessage { Content = new StringContent(soapReply) }, "SampleApp", Installed);
             var rest = new ObsaDex.Api.UpdaterApi.UpdateResponse { NextVersion = nextVersion, DownloadLink = link }

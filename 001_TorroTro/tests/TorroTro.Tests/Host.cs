@@ -130,6 +130,7 @@ namespace TorroTro.Tests
             Url = new Uri($"http://127.0.0.1:{Host.FreePort()}/");
             _listener.Prefixes.Add(Url.ToString());
             _listener.Start();
+            var bytes = Encoding.UTF8.GetBytes(reply);
             Task.Run(() =>
             {
                 while (_listener.IsListening)
@@ -139,7 +140,6 @@ namespace TorroTro.Tests
                     {
                         Request = reader.ReadToEnd();
                     }
-                    var bytes = Encoding.UTF8.GetBytes(reply);
                     context.Response.StatusCode = status;
                     context.Response.OutputStream.Write(bytes, 0, bytes.Length);
                     context.Response.Close();
