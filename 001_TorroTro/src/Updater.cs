@@ -92,7 +92,7 @@ namespace TorroTro
                     Arguments = installOptions.ToString(),
                     UseShellExecute = true
                 };
-                _process.Start(startInfo);
+                _process.Start(startInfo)?.Dispose();
             }
             catch (Exception ex) when (
                 ex is FileNotFoundException

@@ -58,7 +58,7 @@ namespace TorroTro.CheckForUpdates
 						new XElement(soappro + "os", Environment.OSVersion.Version),
 						new XElement(soappro + "dotNet", _dotNetRegistryReader.GetHighestDotNetVersion()),
 						new XElement(soappro + "processor"),
-						new XElement(soappro + "bitness", "64"),
+						new XElement(soappro + "bitness", new ProductRuntimeContext().GetProcessBitness()),
 						new XElement(soappro + "KeyVersion", "0")
 					)
 				)
@@ -88,6 +88,7 @@ namespace TorroTro.CheckForUpdates
 			// Any non-success status ends the check with an exception before parsing.
 			if (!response.IsSuccessStatusCode)
 			{
+				response.Dispose();
 				throw new CheckForUpdatesException(string.Format("HTTP request failed with status code: {0}", response.StatusCode));
 			}
 

@@ -147,23 +147,25 @@ namespace ExtraSteps
           {
             FileName = "msiexec.exe",
             Arguments = $@"/X {productCode} /qn UPGRADINGPRODUCTCODE={Constants.ProductCode}",
-            UseShellExecute = false,
+            // Verb is only honoured through the shell, so runas needs UseShellExecute.
+            UseShellExecute = true,
             Verb = "runas"
           };
 
-          var process = new Process
+          using (var process = new Process
           {
             StartInfo = psi
-          };
-
-          process.Start();
-          // Waits so the removals run one after another and the exit code can be read.
-          process.WaitForExit();
-
-          if (process.ExitCode != 0)
+          })
           {
-            // uninstall failed, don't continue the install procedure
-            return false;
+            process.Start();
+            // Waits so the removals run one after another and the exit code can be read.
+            process.WaitForExit();
+
+            if (process.ExitCode != 0)
+            {
+              // uninstall failed, don't continue the install procedure
+              return false;
+            }
           }
         }
       }

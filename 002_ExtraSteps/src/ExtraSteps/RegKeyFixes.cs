@@ -25,6 +25,9 @@ namespace ExtraSteps
       // Quotes the exe path and %1 so that paths and URLs containing spaces stay one argument
       // each. For example, with C:\A B the command is "C:\A B\SnagitEditor.exe" "%1".
       assetstoreCommandKey.SetValue("", "\"" + installDir + @"\SnagitEditor.exe" + "\" \"%1\"");
+      assetstoreCommandKey.Close();
+      assetstoreIconKey.Close();
+      assetstoreKey.Close();
     }
   }
 }

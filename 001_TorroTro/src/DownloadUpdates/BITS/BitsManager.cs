@@ -299,7 +299,7 @@ namespace TorroTro.DownloadUpdates.BITS
 				while (DownloadJob != null && ShouldMonitorDownloadProgress())
 				{
 					var state = GetJobState(DownloadJob);
-					if (progress == null || _tokenSource == null || _tokenSource.IsCancellationRequested
+					if (progress == null || (_tokenSource?.IsCancellationRequested ?? true)
 						|| state == BG_JOB_STATE.BG_JOB_STATE_TRANSFERRED
 						|| state == BG_JOB_STATE.BG_JOB_STATE_CANCELLED
 						|| state == BG_JOB_STATE.BG_JOB_STATE_ACKNOWLEDGED
@@ -315,9 +315,8 @@ namespace TorroTro.DownloadUpdates.BITS
 					{
 						break;
 					}
-					// BytesTotal can be zero before the size is known, giving NaN or infinity
-					// rather than an exception.
-					var percent = (double) downloadProgress.BytesTransferred / downloadProgress.BytesTotal;
+					// BytesTotal can be zero, e.g. for an empty file; that counts as 0 rather than NaN.
+					var percent = downloadProgress.BytesTotal == 0 ? 0 : (double) downloadProgress.BytesTransferred / downloadProgress.BytesTotal;
 
 					// cast to int so that client doesn't have to worry about differently formatted doubles
 					// [0-100]
