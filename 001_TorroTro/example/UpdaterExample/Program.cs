@@ -12,24 +12,6 @@ namespace UpdaterExample
     /// </summary>
     static class Program
     {
-        /// <summary>
-        /// The update service at a URL of the caller's choosing, for both of its APIs.
-        /// </summary>
-        private class UrlServerEnvironment : IServerEnvironment
-        {
-            private readonly Uri _url;
-
-            public UrlServerEnvironment(Uri url)
-            {
-                _url = url;
-            }
-
-            public Uri GetServerUri(bool useRestApi)
-            {
-                return _url;
-            }
-        }
-
         static int Main(string[] args)
         {
             if (args.Length < 4)
@@ -37,9 +19,10 @@ namespace UpdaterExample
                 Console.Error.WriteLine("usage: UpdaterExample <product> <currentVersion> <server> <downloadFolder> [--major]");
                 return 2;
             }
-            var server = Uri.TryCreate(args[2], UriKind.Absolute, out var url) && !url.IsFile
-                ? new UrlServerEnvironment(url)
-                : ServerEnvironment.Local(System.IO.Path.GetFullPath(args[2]));
+            // Local takes any URI and gives it for both APIs, so it serves the service's URL too.
+            var server = ServerEnvironment.Local(Uri.TryCreate(args[2], UriKind.Absolute, out var url) && !url.IsFile
+                ? args[2]
+                : System.IO.Path.GetFullPath(args[2]));
             var productInfo = new ProductInfo(args[0], Version.Parse(args[1]), server, args.Length > 4 && args[4] == "--major");
             try
             {

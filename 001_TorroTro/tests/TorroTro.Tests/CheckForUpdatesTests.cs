@@ -103,7 +103,7 @@ namespace TorroTro.Tests
         {
             var server = responseFile
                 ? ServerEnvironment.Local(Path.Combine(Host.NewFolder(), "missing.xml"))
-                : new UrlServerEnvironment(new Uri($"http://127.0.0.1:{Host.FreePort()}/"));
+                : ServerEnvironment.Local($"http://127.0.0.1:{Host.FreePort()}/");
 
             await Assert.ThrowsAsync<CheckForUpdatesException>(() => Check(server));
         }

@@ -102,21 +102,6 @@ namespace TorroTro.Tests
         }
     }
 
-    internal class UrlServerEnvironment : IServerEnvironment
-    {
-        private readonly Uri _url;
-
-        public UrlServerEnvironment(Uri url)
-        {
-            _url = url;
-        }
-
-        public Uri GetServerUri(bool useRestApi)
-        {
-            return _url;
-        }
-    }
-
     /// <summary>
     /// An update service of the test's own on 127.0.0.1: it answers every request with the same
     /// status and reply, and keeps the last request.
@@ -151,7 +136,7 @@ namespace TorroTro.Tests
 
         public string Request { get; private set; }
 
-        public IServerEnvironment Environment => new UrlServerEnvironment(Url);
+        public IServerEnvironment Environment => ServerEnvironment.Local(Url.ToString());
 
         public void Dispose()
         {
