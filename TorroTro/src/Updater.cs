@@ -48,9 +48,9 @@ namespace TorroTro
                 _hashUtility = productInfo.EnableMajorVersionUpdates ? 
                     new HashUtility(_fileHelper, new SHA256HashAlgorithmFactory()) : 
                     new HashUtility(_fileHelper, new SHA1HashAlgorithmFactory());
-                Uri _serverUri = productInfo.ServerEnvironment.GetServerUri(productInfo.EnableMajorVersionUpdates);
-                return await _checkForUpdatesWrapperFactory.Create(_serverUri, productInfo.EnableMajorVersionUpdates).
-                    SendCheckForUpdatesRequestAsync(productInfo, cancellationToken, _serverUri);
+                Uri serverUri = productInfo.ServerEnvironment.GetServerUri(productInfo.EnableMajorVersionUpdates);
+                return await _checkForUpdatesWrapperFactory.Create(serverUri, productInfo.EnableMajorVersionUpdates).
+                    SendCheckForUpdatesRequestAsync(productInfo, cancellationToken, serverUri);
             }
             catch (Exception ex) when (
 				   ex is SoapException
@@ -64,30 +64,30 @@ namespace TorroTro
 			}
         }
 
-        public async Task InstallUpdateAsync(DownloadResult options)
+        public async Task InstallUpdateAsync(DownloadResult downloadResult)
         {
-            await Task.Run(() => InstallUpdate(options));
+            await Task.Run(() => InstallUpdate(downloadResult));
         }
 
-        public async Task InstallUpdateAsync(DownloadResult options, InstallOptions installOptions)
+        public async Task InstallUpdateAsync(DownloadResult downloadResult, InstallOptions installOptions)
         {
-            await Task.Run(() => InstallUpdate(options, installOptions));
+            await Task.Run(() => InstallUpdate(downloadResult, installOptions));
         }
 
-        public void InstallUpdate(DownloadResult options)
+        public void InstallUpdate(DownloadResult downloadResult)
         {
-            InstallUpdate(options, InstallOptions.None);
+            InstallUpdate(downloadResult, InstallOptions.None);
         }
 
-        public void InstallUpdate(DownloadResult options, InstallOptions installOptions)
+        public void InstallUpdate(DownloadResult downloadResult, InstallOptions installOptions)
         {
             try
             {
-                _hashUtility.AssertFileHasExpectedHash(options.InstallerPath, options.FileHashCode);
+                _hashUtility.AssertFileHasExpectedHash(downloadResult.InstallerPath, downloadResult.FileHashCode);
 
                 ProcessStartInfo startInfo = new ProcessStartInfo
                 {
-                    FileName = options.InstallerPath,
+                    FileName = downloadResult.InstallerPath,
                     CreateNoWindow = true,
                     Arguments = installOptions.ToString(),
                     UseShellExecute = true
@@ -122,8 +122,8 @@ namespace TorroTro
             }
             catch (InvalidHashException ex)
             {
-                var anyDownloadError = new DownloadError(DownloadErrorCodes.InvalidHashcodeError, 0, ex.Message);
-                OnDownloadError(new DownloadErrorArgs(anyDownloadError));
+                var downloadError = new DownloadError(DownloadErrorCodes.InvalidHashcodeError, 0, ex.Message);
+                OnDownloadError(new DownloadErrorArgs(downloadError));
                 CleanupDownloadApi();
                 return;
             }

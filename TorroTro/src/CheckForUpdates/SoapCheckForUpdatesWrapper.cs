@@ -31,11 +31,11 @@ namespace TorroTro.CheckForUpdates
 				throw new CheckForUpdatesException("Expected web URI. Tried to use file URI: " + serverUri.AbsoluteUri);
 			}
 
-			var getUpdateResponseMessage = await GetHttpRequestUpdateResponseMessage(productInfo, cancellationToken, serverUri);
+			var updateResponseMessage = await GetHttpRequestUpdateResponseMessage(productInfo, cancellationToken, serverUri);
 
 			// We have an update response message so parse it.
 			var soapResponseParser = new SoapResponseParser();
-			return await soapResponseParser.ParseUpdateResponseMessage(getUpdateResponseMessage, productInfo?.Product, productInfo?.CurrentVersion);
+			return await soapResponseParser.ParseUpdateResponseMessage(updateResponseMessage, productInfo?.Product, productInfo?.CurrentVersion);
 		}
 
 		internal XElement BuildSoapEnvelope(ProductInfo productInfo)
@@ -44,7 +44,7 @@ namespace TorroTro.CheckForUpdates
 			XNamespace soapenv = "http://schemas.xmlsoap.org/soap/envelope/";
 			XNamespace soappro = "http://localhost/TorroTro";
 
-			var envelope = new XElement(soapenv + "Envelope",
+			return new XElement(soapenv + "Envelope",
 				new XAttribute(XNamespace.Xmlns + "xsi", @"http://www.w3.org/2001/XMLSchema-instance"),
 				new XAttribute(XNamespace.Xmlns + "xsd", @"http://www.w3.org/2001/XMLSchema"),
 				new XAttribute(XNamespace.Xmlns + "soap", @"http://schemas.xmlsoap.org/soap/envelope/"),
@@ -63,7 +63,6 @@ namespace TorroTro.CheckForUpdates
 					)
 				)
 			);
-			return envelope;
 		}
 
 		internal async Task<HttpResponseMessage> GetHttpRequestUpdateResponseMessage(ProductInfo productInfo, CancellationToken cancellationToken, Uri serverUri)

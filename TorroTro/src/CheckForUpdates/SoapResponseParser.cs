@@ -43,7 +43,7 @@ namespace TorroTro.CheckForUpdates
                 // The hash is passed through as raw text with no format check.
                 var fileHash = doc.Descendants(xNamespace + "FileHashCode").FirstOrDefault()?.Value;
                 
-                var updateResponse = new UpdateResponse
+                return new UpdateResponse
                 {
                     DownloadLink = downloadLink,
                     ReleaseNotesURL = releaseNotesURL,
@@ -52,8 +52,6 @@ namespace TorroTro.CheckForUpdates
                     CurrentVersion = currentVersion,
                     Product = productName
                 };
-
-                return updateResponse;
             }
             catch (XmlException e)
             {

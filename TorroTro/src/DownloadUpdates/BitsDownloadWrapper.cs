@@ -31,20 +31,17 @@ namespace TorroTro.DownloadUpdates
         /// <exception cref="System.Exception">A general .Net exception thrown when the COM call fails and the download job can't be created or resumed</exception>
         public bool DownloadFile(DownloadSettings downloadSettings, IProgress<int> downloadProgress)
         {
-			bool doJobInitializationNeeded;
-
             var previousJob = Manager.AnyPreExistingDownloadJobs(downloadSettings.DownloadName);
             if (previousJob != null)
             {
-                doJobInitializationNeeded = !Manager.IsJobStateTransferred(previousJob);
+                var jobStarted = !Manager.IsJobStateTransferred(previousJob);
                 if (Manager.ResumedExistingDownload(previousJob, downloadSettings, downloadProgress))
                 {
-                    return doJobInitializationNeeded;
+                    return jobStarted;
                 }
             }
 
-			doJobInitializationNeeded = Manager.DownloadFile(downloadSettings, downloadProgress);
-            return doJobInitializationNeeded;
+			return Manager.DownloadFile(downloadSettings, downloadProgress);
         }
 
         public void CancelDownload()

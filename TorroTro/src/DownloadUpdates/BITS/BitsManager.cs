@@ -406,8 +406,7 @@ namespace TorroTro.DownloadUpdates.BITS
 			// Progress is reset before a new token is made so the poller reports from zero.
 			_percentDownloaded = 0;
 			_tokenSource = new CancellationTokenSource();
-			var cancellationToken = _tokenSource.Token;
-			Task.Run(() => GetPercentDownloadProgress(downloadProgress), cancellationToken);
+			Task.Run(() => GetPercentDownloadProgress(downloadProgress), _tokenSource.Token);
 		}
 
 		/// <summary>
