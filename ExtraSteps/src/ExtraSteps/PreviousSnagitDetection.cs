@@ -121,7 +121,7 @@ namespace ExtraSteps
         using (var subkey = key.OpenSubKey(HklmUninstallRegKey + productCode))
         {
           // A missing subkey gives null, which means not installed.
-          if(subkey != null && subkey.GetValueNames().ToList().Contains("UninstallString"))
+          if(subkey != null && subkey.GetValueNames().Contains("UninstallString"))
           {
             return true;
           }
