@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
+using SnagitBA;
 using Xunit;
 
 namespace ExtraSteps.Tests
@@ -13,8 +14,6 @@ namespace ExtraSteps.Tests
     /// </summary>
     public class ProgramTests
     {
-        private const string Build24_3_9 = "{EFCC3C5C-C4D4-4BE4-B4A4-A1BDD498B657}";
-        private const string Build24_0_0 = "{8E19A56C-95D4-416B-A80A-A5F9A7DA46CD}";
         private const string InstallDir = @"InstallDir=C:\Program Files\App";
         private const string Editor = @"C:\Program Files\App\SnagitEditor.exe";
 
@@ -77,13 +76,13 @@ namespace ExtraSteps.Tests
         [Fact]
         public void InstallRemovesTheEarlierBuildsThroughMsiexecThenRegistersTheProtocol()
         {
-            Register(Build24_3_9);
-            Register(Build24_0_0);
+            Register(Constants.ProductCode24_3_9);
+            Register(Constants.ProductCode24_0_0);
 
             Assert.Equal(0, Run(Stubs(), "ExtraStepsState=install", InstallDir));
 
-            Assert.False(Directory.Exists(UninstallKey(Build24_3_9)));
-            Assert.False(Directory.Exists(UninstallKey(Build24_0_0)));
+            Assert.False(Directory.Exists(UninstallKey(Constants.ProductCode24_3_9)));
+            Assert.False(Directory.Exists(UninstallKey(Constants.ProductCode24_0_0)));
             Assert.Equal("URL:Snagit Protocol", ClassesRootValue("obsadexsnagit"));
             Assert.Equal("", ClassesRootValue("obsadexsnagit", "URL Protocol"));
             Assert.Equal(Editor, ClassesRootValue("obsadexsnagit/defaulticon"));
@@ -97,7 +96,7 @@ namespace ExtraSteps.Tests
             var msiexec = Path.Combine(bin, "msiexec.exe");
             File.WriteAllText(msiexec, "#!/bin/sh\nexit 1603\n");
             Process.Start("chmod", "+x " + msiexec).WaitForExit();
-            Register(Build24_3_9);
+            Register(Constants.ProductCode24_3_9);
 
             Assert.Equal(1, Run(bin, "ExtraStepsState=install", InstallDir));
 
@@ -107,22 +106,22 @@ namespace ExtraSteps.Tests
         [Fact]
         public void AnotherStateRegistersTheProtocolWithoutRemovingEarlierBuilds()
         {
-            Register(Build24_3_9);
+            Register(Constants.ProductCode24_3_9);
 
             Assert.Equal(0, Run(Stubs(), "ExtraStepsState=repair", InstallDir));
 
-            Assert.True(Directory.Exists(UninstallKey(Build24_3_9)));
+            Assert.True(Directory.Exists(UninstallKey(Constants.ProductCode24_3_9)));
             Assert.Equal(Editor, ClassesRootValue("obsadexsnagit/defaulticon"));
         }
 
         [Fact]
         public void AnArgumentWithoutOneEqualsSignIsDropped()
         {
-            Register(Build24_3_9);
+            Register(Constants.ProductCode24_3_9);
 
             Assert.Equal(0, Run(Stubs(), "ExtraStepsState", "install", @"InstallDir=C:\a=b"));
 
-            Assert.True(Directory.Exists(UninstallKey(Build24_3_9)));
+            Assert.True(Directory.Exists(UninstallKey(Constants.ProductCode24_3_9)));
             Assert.Null(ClassesRootValue("obsadexsnagit"));
         }
     }
